@@ -1,0 +1,40 @@
+using System.Text;
+using System.Resources;
+using System.Reflection;
+using System.Globalization;
+using SoftwareUpdate;
+
+namespace ManagedUtilities
+{
+    public class ResourceStringLoader
+    {
+        protected int mLCID;
+        protected string mResFile;
+        public ResourceStringLoader(int lcid, string resFile)
+        {
+            mLCID = lcid;
+            mResFile = resFile;
+        }
+
+        public string LoadStringW(string resId)
+        {
+            ResourceManager rm = null;
+            CultureInfo info = null;
+
+            rm = new ResourceManager(mResFile, Assembly.GetExecutingAssembly());
+            info = CultureSetter.GetCultureInfo(mLCID);
+            return rm.GetString(resId, info);
+        }
+
+        public static string LoadStringW(int lcid, string resFile,
+            string resId)
+        {
+            ResourceManager rm = null;
+            CultureInfo info = null;
+
+            rm = new ResourceManager(resFile, Assembly.GetExecutingAssembly());
+            info = CultureSetter.GetCultureInfo(lcid);
+            return rm.GetString(resId, info);
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+using System.Drawing;
+
+namespace SoftwareUpdate
+{
+    public class Module1
+    {
+        // the window's DPI scale: its horizontal DPI over 96
+        public static double je(int hwnd)
+        {
+            using (Graphics graphics = Graphics.FromHwnd(new IntPtr(hwnd)))
+            {
+                return graphics.DpiX / 96.0;
+            }
+        }
+    }
+}

@@ -11,7 +11,6 @@ namespace SoftwareUpdate
 		unsafe static void Main(string[] args)
 		{
 			ManagerInterface host = new ManagerInterface(args[0]);
-			Application.EnableVisualStyles();
 			using (ManagerForm form = new ManagerForm(&host, CultureInfo.CurrentUICulture.LCID, true))
 			{
 				form.ShowDialog();

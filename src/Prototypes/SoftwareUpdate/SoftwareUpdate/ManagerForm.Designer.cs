@@ -236,8 +236,8 @@ namespace SoftwareUpdate
             // SrchLabel
             // 
             resources.ApplyResources(searchLabel, "SrchLabel");
-            searchLabel.SetBounds(searchLabel.Left - (int)(System.Math.Ceiling((Module1.je(this.Handle.ToInt32()) - 1.0) * searchLabel.Width)),
-                searchLabel.Top, (int)System.Math.Ceiling(searchLabel.Width * Module1.je(this.Handle.ToInt32())), searchLabel.Height);
+            searchLabel.SetBounds(searchLabel.Left - (int)(System.Math.Ceiling((DpiUtil.GetDpiScale(this.Handle.ToInt32()) - 1.0) * searchLabel.Width)),
+                searchLabel.Top, (int)System.Math.Ceiling(searchLabel.Width * DpiUtil.GetDpiScale(this.Handle.ToInt32())), searchLabel.Height);
             searchLabel.CausesValidation = false;
             searchLabel.Name = "SrchLabel";
             // 
@@ -433,7 +433,7 @@ namespace SoftwareUpdate
         private unsafe void ManagerForm_Layout(object sender, LayoutEventArgs e)
         {
             // Calculate auto-scale factor
-            double scale = Module1.je(this.Handle.ToInt32());
+            double scale = DpiUtil.GetDpiScale(this.Handle.ToInt32());
             int hMargin = (int)(scale * 6);
 
 			// Scale column widths

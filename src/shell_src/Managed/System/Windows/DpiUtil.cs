@@ -3,10 +3,10 @@ using System.Drawing;
 
 namespace SoftwareUpdate
 {
-    public class Module1
+    public class DpiUtil
     {
         // the window's DPI scale: its horizontal DPI over 96
-        public static double je(int hwnd)
+        public static double GetDpiScale(int hwnd)
         {
             using (Graphics graphics = Graphics.FromHwnd(new IntPtr(hwnd)))
             {

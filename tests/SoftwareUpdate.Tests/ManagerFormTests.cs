@@ -96,8 +96,8 @@ public unsafe class ManagerFormTests : IDisposable
     [Fact]
     public void ResourceStringLoaderGivesTheStringForAnLcid()
     {
-        Assert.Equal("Applications", ResourceStringLoader.LoadStringW(1033, "SoftwareUpdate.Strings", "kAppGroup"));
-        Assert.Equal("Queued", new ResourceStringLoader(2057, "SoftwareUpdate.Strings").LoadStringW("kQueuedDownload"));
+        Assert.Equal("Applications", ResourceStringLoader.LoadString(1033, "SoftwareUpdate.Strings", "kAppGroup"));
+        Assert.Equal("Queued", new ResourceStringLoader(2057, "SoftwareUpdate.Strings").LoadString("kQueuedDownload"));
     }
 
     [Fact]

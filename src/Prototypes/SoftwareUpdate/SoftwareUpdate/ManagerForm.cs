@@ -24,17 +24,17 @@ namespace SoftwareUpdate
 		private static void LoadStrings(int lcid)
 		{
 			ResourceStringLoader loader = new ResourceStringLoader(lcid, kStringResource);
-			kDownloadPluralText = loader.LoadStringW("kDownloadPluralText");
-			kDownloadSingleText = loader.LoadStringW("kDownloadSingleText");
-			kUpdateText = loader.LoadStringW("kUpdateText");
-			kAppGroup = loader.LoadStringW("kAppGroup");
-			kExtGroup = loader.LoadStringW("kExtGroup");
-			kInstallDownload = loader.LoadStringW("kInstallDownload");
-			kUpdateDownload = loader.LoadStringW("kUpdateDownload");
-			kQueuedDownload = loader.LoadStringW("kQueuedDownload");
-			kEnableColumn = loader.LoadStringW("kEnableColumn");
-			kProductColumn = loader.LoadStringW("kProductColumn");
-			kDownloadColumn = loader.LoadStringW("kDownloadColumn");
+			kDownloadPluralText = loader.LoadString("kDownloadPluralText");
+			kDownloadSingleText = loader.LoadString("kDownloadSingleText");
+			kUpdateText = loader.LoadString("kUpdateText");
+			kAppGroup = loader.LoadString("kAppGroup");
+			kExtGroup = loader.LoadString("kExtGroup");
+			kInstallDownload = loader.LoadString("kInstallDownload");
+			kUpdateDownload = loader.LoadString("kUpdateDownload");
+			kQueuedDownload = loader.LoadString("kQueuedDownload");
+			kEnableColumn = loader.LoadString("kEnableColumn");
+			kProductColumn = loader.LoadString("kProductColumn");
+			kDownloadColumn = loader.LoadString("kDownloadColumn");
 		}
 
 		unsafe private void LoadProducts()

@@ -16,7 +16,7 @@ namespace ManagedUtilities
             mResFile = resFile;
         }
 
-        public string LoadStringW(string resId)
+        public string LoadString(string resId)
         {
             ResourceManager rm = null;
             CultureInfo info = null;
@@ -26,7 +26,7 @@ namespace ManagedUtilities
             return rm.GetString(resId, info);
         }
 
-        public static string LoadStringW(int lcid, string resFile,
+        public static string LoadString(int lcid, string resFile,
             string resId)
         {
             ResourceManager rm = null;

@@ -18,22 +18,16 @@ namespace ManagedUtilities
 
         public string LoadString(string resId)
         {
-            ResourceManager rm = null;
-            CultureInfo info = null;
-
-            rm = new ResourceManager(mResFile, Assembly.GetExecutingAssembly());
-            info = CultureSetter.GetCultureInfo(mLCID);
+            ResourceManager rm = new ResourceManager(mResFile, Assembly.GetExecutingAssembly());
+            CultureInfo info = CultureSetter.GetCultureInfo(mLCID);
             return rm.GetString(resId, info);
         }
 
         public static string LoadString(int lcid, string resFile,
             string resId)
         {
-            ResourceManager rm = null;
-            CultureInfo info = null;
-
-            rm = new ResourceManager(resFile, Assembly.GetExecutingAssembly());
-            info = CultureSetter.GetCultureInfo(lcid);
+            ResourceManager rm = new ResourceManager(resFile, Assembly.GetExecutingAssembly());
+            CultureInfo info = CultureSetter.GetCultureInfo(lcid);
             return rm.GetString(resId, info);
         }
     }

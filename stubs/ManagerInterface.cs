@@ -51,7 +51,7 @@ namespace SoftwareUpdate
             *product = State.mProducts[index].mRecord;
         }
 
-        public char* GetProductInfo(l* id)
+        public char* GetProductInfo(wstring* id)
         {
             return (char*)State.Find(id).mInfo.ToPointer();
         }
@@ -67,14 +67,14 @@ namespace SoftwareUpdate
             State.mLastCheck = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
         }
 
-        public void SetEnable(l* id, bool enable)
+        public void SetEnable(wstring* id, bool enable)
         {
             HostProduct product = State.Find(id);
             product.mRecord.mCheckEnable = enable;
             Console.WriteLine("enable {0}: {1}", product.mName, enable ? "on" : "off");
         }
 
-        public void QueueDownload(l* id)
+        public void QueueDownload(wstring* id)
         {
             HostProduct product = State.Find(id);
             product.mRecord.mCheckDownload = true;
@@ -105,7 +105,7 @@ namespace SoftwareUpdate
             public Int64 mLastCheck;
             public List<HostProduct> mProducts = new List<HostProduct>();
 
-            public HostProduct Find(l* id)
+            public HostProduct Find(wstring* id)
             {
                 Guid guid = new Guid(id->ToString());
                 return mProducts.Find(p => p.mId == guid);

@@ -1,5 +1,5 @@
-// Stand-in for the native types that ConvertUtil converts: the Windows _GUID,
-// std::wstring (std.l) and the helper that assigns chars to a std::wstring.
+// Stand-in for the native types that ConvertUtil converts: the Windows _GUID
+// and std::wstring.
 using System;
 using System.Runtime.InteropServices;
 
@@ -11,26 +11,23 @@ public unsafe struct _GUID
     public fixed byte Data4[8];
 }
 
-public static unsafe class ostream_helper
-{
-    public static void fl(std.l* os, char* chars, uint size)
-    {
-        int bytes = (int)size * 2;
-        IntPtr buffer = new IntPtr(os->mChars);
-        buffer = buffer == IntPtr.Zero ? Marshal.AllocHGlobal(bytes + 2) : Marshal.ReAllocHGlobal(buffer, new IntPtr(bytes + 2));
-        os->mChars = (char*)buffer.ToPointer();
-        Buffer.MemoryCopy(chars, os->mChars, bytes, bytes);
-        os->mChars[size] = '\0';
-        os->mSize = size;
-    }
-}
-
 namespace std
 {
-    public unsafe struct l
+    public unsafe struct wstring
     {
         public char* mChars;
         public uint mSize;
+
+        public void assign(char* chars, uint size)
+        {
+            int bytes = (int)size * 2;
+            IntPtr buffer = new IntPtr(mChars);
+            buffer = buffer == IntPtr.Zero ? Marshal.AllocHGlobal(bytes + 2) : Marshal.ReAllocHGlobal(buffer, new IntPtr(bytes + 2));
+            mChars = (char*)buffer.ToPointer();
+            Buffer.MemoryCopy(chars, mChars, bytes, bytes);
+            mChars[size] = '\0';
+            mSize = size;
+        }
 
         public override string ToString()
         {

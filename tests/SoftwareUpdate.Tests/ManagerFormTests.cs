@@ -269,7 +269,7 @@ public unsafe class ManagerFormTests : IDisposable
         Guid guid = new Guid("0a1b2c3d-4e5f-6071-8293-a4b5c6d7e8f9");
         Assert.Equal(guid, ConvertUtil.FromGUID((_GUID*)&guid));
 
-        std.l native = new std.l();
+        std.wstring native = new std.wstring();
         ConvertUtil.MarshalString("Software Update", &native);
         Assert.Equal("Software Update", native.ToString());
         ConvertUtil.MarshalString("", &native);

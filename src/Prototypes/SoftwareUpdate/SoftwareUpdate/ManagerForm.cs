@@ -96,7 +96,7 @@ namespace SoftwareUpdate
 			string page = "";
 			if (id != Guid.Empty)
 			{
-				l nativeId = new l();
+				wstring nativeId = new wstring();
 				ConvertUtil.MarshalString(id.ToString(), &nativeId);
 				page = new string(mHost->GetProductInfo(&nativeId));
 			}
@@ -109,7 +109,7 @@ namespace SoftwareUpdate
 			{
 				if (!info.mHasEnable)
 					continue;
-				l id = new l();
+				wstring id = new wstring();
 				ConvertUtil.MarshalString(info.ToString(), &id);
 				mHost->SetEnable(&id, info.mCheckEnable);
 			}
@@ -121,7 +121,7 @@ namespace SoftwareUpdate
 			{
 				if (!info.mCheckDownload)
 					continue;
-				l id = new l();
+				wstring id = new wstring();
 				ConvertUtil.MarshalString(info.ToString(), &id);
 				mHost->QueueDownload(&id);
 			}

@@ -18,7 +18,7 @@ namespace SoftwareUpdate
             return guid;
         }
 
-        public unsafe static void MarshalString(string s, l* os)
+        public unsafe static void MarshalString(string s, wstring* os)
         {
             IntPtr chars = Marshal.StringToHGlobalUni(s);
             char* chp = (char*)chars.ToPointer();
@@ -32,7 +32,7 @@ namespace SoftwareUpdate
                     e = (char*)(((byte*)e) + 2);
                 size = (uint)((int)(((byte*)e) - ((byte*)chp)) / 2);
             }
-            ostream_helper.fl(os, chp, size);
+            os->assign(chp, size);
             Marshal.FreeHGlobal(new IntPtr(chp));
         }
 

@@ -9,13 +9,9 @@ namespace SoftwareUpdate
     {
         public unsafe static Guid FromGUID(_GUID* id)
         {
-            uint data1 = *((uint*)id);
-            ushort data2 = *((ushort*)(((byte*)id) + 4));
-            ushort data3 = *((ushort*)(((byte*)id) + 6));
-            byte* ptr8 = ((byte*)id) + 8;
-            Guid guid = new Guid(data1, data2, data3, ptr8[0], ptr8[1],
-                ptr8[2], ptr8[3], ptr8[4], ptr8[5], ptr8[6], ptr8[7]);
-            return guid;
+            byte* data4 = id->Data4;
+            return new Guid(id->Data1, id->Data2, id->Data3, data4[0], data4[1],
+                data4[2], data4[3], data4[4], data4[5], data4[6], data4[7]);
         }
 
         public unsafe static void MarshalString(string s, wstring* os)
@@ -28,17 +24,17 @@ namespace SoftwareUpdate
             {
                 char* e = chp;
 
-                while (*((ushort*)e) != 0)
-                    e = (char*)(((byte*)e) + 2);
-                size = (uint)((int)(((byte*)e) - ((byte*)chp)) / 2);
+                while (*e != 0)
+                    e++;
+                size = (uint)(e - chp);
             }
             os->assign(chp, size);
-            Marshal.FreeHGlobal(new IntPtr(chp));
+            Marshal.FreeHGlobal(chars);
         }
 
         public static DateTime FromTime64Secs(Int64 time_s)
         {
-            Int64 timeTicks = time_s *  10000000;
+            Int64 timeTicks = time_s * TimeSpan.TicksPerSecond;
             DateTime dateTime = new DateTime(timeTicks);
             DateTime baseTime = new DateTime(1970, 1, 1, 0, 0, 0);
             dateTime = dateTime.AddTicks(baseTime.Ticks);

@@ -604,7 +604,7 @@ namespace SoftwareUpdate
 					int imageIdx = 0;
 					
 					// if download is blocked, disable button
-					if ((UInt32)info.mSupportFlags == 0)
+					if (info.mSupportFlags == SupportErrorFlags.Success)
 					{
 						if (mouseDown)
 						{
@@ -761,7 +761,7 @@ namespace SoftwareUpdate
 					if (mouseDown && mouseIn)
 					{
 						// toggle the flag
-						info.mCheckEnable = !info.mCheckEnable ? true : false;
+						info.mCheckEnable = !info.mCheckEnable;
 						Rectangle r = cell.Bounds;
 						// invalidate the row, but leave the background intact
 						mProductList.Invalidate(r);
@@ -769,14 +769,14 @@ namespace SoftwareUpdate
 				}
 				
 				// check for download hit
-				if (cell.Name == kDownloadColumn && info.mHasDownload && (UInt32)info.mSupportFlags == 0)
+				if (cell.Name == kDownloadColumn && info.mHasDownload && info.mSupportFlags == SupportErrorFlags.Success)
 				{
 					bool mouseDown = mMouseCapture.mIndex == row.Index && mMouseCapture.mDownload == true;
 					bool mouseIn = info.mDownloadBtnRect.Contains(e.Location);
 					if (mouseDown && mouseIn)
 					{
 						// toggle the flag
-						info.mCheckDownload = !info.mCheckDownload ? true : false;
+						info.mCheckDownload = !info.mCheckDownload;
 						Rectangle r = cell.Bounds;
 						// invalidate the row, but leave the background intact
 						mProductList.Invalidate(r);
@@ -838,7 +838,7 @@ namespace SoftwareUpdate
 				}
 				
 				// check for download hit
-				if (cell.Name == kDownloadColumn && info.mHasDownload && (UInt32)info.mSupportFlags == 0)
+				if (cell.Name == kDownloadColumn && info.mHasDownload && info.mSupportFlags == SupportErrorFlags.Success)
 				{
 					downloadIn = info.mDownloadBtnRect.Contains(e.Location);
 					if (downloadIn)

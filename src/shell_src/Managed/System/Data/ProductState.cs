@@ -24,7 +24,7 @@ namespace SoftwareUpdate
             bool checkDownload, bool isInstalled,
             SupportErrorFlags supportFlags, bool isNew, int size)
         {
-            mId = (Guid)(*id);
+            mId = *id;
             mName = name;
             mIsApp = isApp;
             mHasEnable = hasEnable;
@@ -39,7 +39,7 @@ namespace SoftwareUpdate
 
         public unsafe ProductInfo(Guid* id, string name)
         {
-            mId = (Guid)(*id);
+            mId = *id;
             mName = name;
             mIsApp = false;
             mHasEnable = true;

@@ -535,7 +535,7 @@ namespace SoftwareUpdate
 			
 			if (e.ColumnIndex == (int)ColumnIndex.kEnableColumnIdx)
 			{
-				// (1B) draw the checkbox
+				// draw the checkbox
 				if (info.mHasEnable)
 				{
 					Point checkBoxLoc = new Point();
@@ -591,7 +591,7 @@ namespace SoftwareUpdate
 			}
 			else if (e.ColumnIndex == (int)ColumnIndex.kDownloadColumnIdx)
 			{
-				// (1C) draw the push button
+				// draw the push button
 				if (info.mHasDownload)
 				{
 					TextFormatFlags flags;
@@ -961,8 +961,7 @@ namespace SoftwareUpdate
 		{
 			const string kDummyPage = "about:blank";
 			
-			string url = kDummyPage;
-			url = e.Url.AbsoluteUri;
+			string url = e.Url.AbsoluteUri;
 			
 			if (url != kDummyPage)
 			{

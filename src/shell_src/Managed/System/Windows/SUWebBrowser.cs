@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using System.Runtime.InteropServices;
 using System.Security.Permissions;
 using System.Windows.Forms.Design;
 using System.Runtime.ExceptionServices;
@@ -12,7 +11,6 @@ namespace SoftwareUpdate
         {
         }
 
-        [return: MarshalAs(UnmanagedType.U1)]
         public override bool PreProcessMessage(ref Message msg)
         {
             return true;
